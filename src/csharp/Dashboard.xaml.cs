@@ -12,6 +12,7 @@ namespace FenriLia
     {
         private string _sessionToken;
         private ChatWindow _activeChatWindow;
+        private uint _chatBrowserProcessId;
 
         public Dashboard(string ad, string soyad, string user, string email, string resimUrl , string isPremium, string token, string isAdmin)
         {
@@ -111,6 +112,7 @@ namespace FenriLia
                 CleanUpMemory();
 
                 _activeChatWindow = new ChatWindow(_sessionToken);
+                _activeChatWindow.webView.CoreWebView2InitializationCompleted += (s, ev) => _chatBrowserProcessId = (s as Microsoft.Web.WebView2.Wpf.WebView2)?.CoreWebView2?.BrowserProcessId ?? 0;
 
                 // Chat penceresi kapandığında referansı sıfırla
                 _activeChatWindow.Closed += (s, ev) =>
@@ -170,7 +172,7 @@ namespace FenriLia
                 {
                     try
                     {
-                        proc.Kill();
+                        if (proc.Id == _chatBrowserProcessId) proc.Kill(true);
                     }
                     catch { }
                 }
