@@ -21,7 +21,7 @@ namespace FenriLia
             // WebView2 Yüklü mü kontrolü
             try
             {
-                string version = CoreWebView2Environment.GetAvailableBrowserVersionString();
+                CoreWebView2Environment.GetAvailableBrowserVersionString();
             }
             catch
             {
